@@ -37,33 +37,33 @@ namespace Update
             parent = this;
            
             // Terminate Application if updater is not initiated by software
-            byte[] bE = new byte[1000];
-            GetPrivateProfileString("Updater", "UpdateNow", "", bE, 10000, AppDomain.CurrentDomain.BaseDirectory + "update.ini");
-            string UpdateNow = bE.TakeWhile(b => b != 0).Aggregate(string.Empty, (current, b) => current + (char)b);
+            byte[] bUpdateNow = new byte[1000];
+            GetPrivateProfileString("Updater", "UpdateNow", "", bUpdateNow, 10000, AppDomain.CurrentDomain.BaseDirectory + "update.ini");
+            string UpdateNow = bUpdateNow.TakeWhile(b => b != 0).Aggregate(string.Empty, (current, b) => current + (char)b);
 
             if (!UpdateNow.Contains("True"))
                 Environment.Exit(0);
 
 
-            byte[] bW = new byte[1000];
-            GetPrivateProfileString("Updater", "DownloadPath", "", bW, 10000, AppDomain.CurrentDomain.BaseDirectory + "update.ini");
-            _url = bW.TakeWhile(b => b != 0).Aggregate(string.Empty, (current, b) => current + (char)b);
+            byte[] bDownloadPath = new byte[1000];
+            GetPrivateProfileString("Updater", "DownloadPath", "", bDownloadPath, 10000, AppDomain.CurrentDomain.BaseDirectory + "update.ini");
+            _url = bDownloadPath.TakeWhile(b => b != 0).Aggregate(string.Empty, (current, b) => current + (char)b);
 
 
-            byte[] bWW = new byte[1000];
-            GetPrivateProfileString("Updater", "SetupFileName", "", bWW, 10000, AppDomain.CurrentDomain.BaseDirectory + "update.ini");
-            _setupFileName = bWW.TakeWhile(b => b != 0).Aggregate(string.Empty, (current, b) => current + (char)b);
+            byte[] bSetupFileName = new byte[1000];
+            GetPrivateProfileString("Updater", "SetupFileName", "", bSetupFileName, 10000, AppDomain.CurrentDomain.BaseDirectory + "update.ini");
+            _setupFileName = bSetupFileName.TakeWhile(b => b != 0).Aggregate(string.Empty, (current, b) => current + (char)b);
 
 
             _fullPathWhereToSave = GetTempDirectory(_setupFileName);
 
-            byte[] bRW = new byte[1000];
-            GetPrivateProfileString("Updater", "appName", "", bRW, 10000, AppDomain.CurrentDomain.BaseDirectory + "update.ini");
-            _softwareName = bRW.TakeWhile(b => b != 0).Aggregate(string.Empty, (current, b) => current + (char)b);
+            byte[] bAppName = new byte[1000];
+            GetPrivateProfileString("Updater", "appName", "", bAppName, 10000, AppDomain.CurrentDomain.BaseDirectory + "update.ini");
+            _softwareName = bAppName.TakeWhile(b => b != 0).Aggregate(string.Empty, (current, b) => current + (char)b);
 
-            byte[] bRT = new byte[1000];
-            GetPrivateProfileString("Updater", "title", "", bRT, 10000, AppDomain.CurrentDomain.BaseDirectory + "update.ini");
-            this.Text = bRT.TakeWhile(b => b != 0).Aggregate(string.Empty, (current, b) => current + (char)b);
+            byte[] bTitle = new byte[1000];
+            GetPrivateProfileString("Updater", "title", "", bTitle, 10000, AppDomain.CurrentDomain.BaseDirectory + "update.ini");
+            this.Text = bTitle.TakeWhile(b => b != 0).Aggregate(string.Empty, (current, b) => current + (char)b);
 
 
 
