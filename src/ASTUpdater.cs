@@ -232,8 +232,7 @@ namespace Update
                     StartInfo =
                         {
                             FileName = sMsiPath,
-                            Arguments =
-                                String.Format("/VERYSILENT /SUPPRESSMSGBOXES /NORESTART" )
+                            Arguments = "/VERYSILENT /SUPPRESSMSGBOXES /NORESTART"
                         }
                 };
                 pProcess.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
