@@ -34,7 +34,6 @@ namespace Update
         public ASTUpdater()
         {
             InitializeComponent();
-            parent = this;
            
             // Terminate Application if updater is not initiated by software
             byte[] bUpdateNow = new byte[1000];
@@ -69,7 +68,6 @@ namespace Update
 
         }
 
-        ASTUpdater parent;
         public bool StartDownload()
         {
 
@@ -78,7 +76,7 @@ namespace Update
             {
                 if (String.IsNullOrEmpty(_fullPathWhereToSave) || String.IsNullOrEmpty(_url))
                 {
-                    Invoke(new Action(() => { MessageBox.Show(parent,@"Input parameters are incorrect. Please uninstall the software from control panel and download and install the latest version from www.product-site.example"); }));
+                    Invoke(new Action(() => { MessageBox.Show(this, @"Input parameters are incorrect. Please uninstall the software from control panel and download and install the latest version from www.product-site.example"); }));
                     return false;
                 }
 
@@ -124,7 +122,7 @@ namespace Update
                 }
 
                 Invoke(new Action(() =>
-                 MessageBox.Show(parent,"Updater is not able to download the update file. Please manually go to the software site to download the software.",
+                 MessageBox.Show(this, "Updater is not able to download the update file. Please manually go to the software site to download the software.",
                  "Download Error Message", MessageBoxButtons.OK, MessageBoxIcon.Exclamation)));
                 Environment.Exit(0);
             }
@@ -132,7 +130,7 @@ namespace Update
             catch (Exception)
             {
                 Invoke(new Action(() =>
-                    MessageBox.Show(parent,"Updater is not able to download the update file. Please manually go to the software site to download the software.",
+                    MessageBox.Show(this, "Updater is not able to download the update file. Please manually go to the software site to download the software.",
                     "Download Error Message", MessageBoxButtons.OK, MessageBoxIcon.Exclamation)));
                 Environment.Exit(0);
             }
@@ -173,7 +171,7 @@ namespace Update
                 if (!_result)
                 {
                     Invoke(new Action(() =>
-                        MessageBox.Show(parent,"Error Message:" + args.Error, "Download Error Message", MessageBoxButtons.OK,
+                        MessageBox.Show(this, "Error Message:" + args.Error, "Download Error Message", MessageBoxButtons.OK,
                             MessageBoxIcon.Error)));
                 }
                 else
@@ -183,7 +181,7 @@ namespace Update
 
                     if (!(File.Exists(_fullPathWhereToSave) && new FileInfo(_fullPathWhereToSave).Length > 0))
                     {
-                        Invoke(new Action(() => MessageBox.Show(parent,"Downloaded File not found.")));
+                        Invoke(new Action(() => MessageBox.Show(this, "Downloaded File not found.")));
                         Environment.Exit(0);
                     }
 
@@ -202,7 +200,7 @@ namespace Update
                         labelProgress.Invoke(new MethodInvoker(() => labelProgress.Text = "Updates installation failed."));
                     if (bstatus)
                     {
-                        Invoke(new Action(() => MessageBox.Show(parent,"Software is updated sucessfully.")));
+                        Invoke(new Action(() => MessageBox.Show(this, "Software is updated sucessfully.")));
                         Process.Start(Application.StartupPath.Replace("Update", "") + _softwareName);
                     }
 
