@@ -37,7 +37,7 @@ namespace Update
            
             // Terminate Application if updater is not initiated by software
             byte[] bUpdateNow = new byte[1000];
-            GetPrivateProfileString("Updater", "UpdateNow", "", bUpdateNow, 10000, AppDomain.CurrentDomain.BaseDirectory + "update.ini");
+            GetPrivateProfileString("Updater", "UpdateNow", "", bUpdateNow, bUpdateNow.Length, AppDomain.CurrentDomain.BaseDirectory + "update.ini");
             string UpdateNow = bUpdateNow.TakeWhile(b => b != 0).Aggregate(string.Empty, (current, b) => current + (char)b);
 
             if (!UpdateNow.Contains("True"))
@@ -45,23 +45,23 @@ namespace Update
 
 
             byte[] bDownloadPath = new byte[1000];
-            GetPrivateProfileString("Updater", "DownloadPath", "", bDownloadPath, 10000, AppDomain.CurrentDomain.BaseDirectory + "update.ini");
+            GetPrivateProfileString("Updater", "DownloadPath", "", bDownloadPath, bDownloadPath.Length, AppDomain.CurrentDomain.BaseDirectory + "update.ini");
             _url = bDownloadPath.TakeWhile(b => b != 0).Aggregate(string.Empty, (current, b) => current + (char)b);
 
 
             byte[] bSetupFileName = new byte[1000];
-            GetPrivateProfileString("Updater", "SetupFileName", "", bSetupFileName, 10000, AppDomain.CurrentDomain.BaseDirectory + "update.ini");
+            GetPrivateProfileString("Updater", "SetupFileName", "", bSetupFileName, bSetupFileName.Length, AppDomain.CurrentDomain.BaseDirectory + "update.ini");
             _setupFileName = bSetupFileName.TakeWhile(b => b != 0).Aggregate(string.Empty, (current, b) => current + (char)b);
 
 
             _fullPathWhereToSave = GetTempDirectory(_setupFileName);
 
             byte[] bAppName = new byte[1000];
-            GetPrivateProfileString("Updater", "appName", "", bAppName, 10000, AppDomain.CurrentDomain.BaseDirectory + "update.ini");
+            GetPrivateProfileString("Updater", "appName", "", bAppName, bAppName.Length, AppDomain.CurrentDomain.BaseDirectory + "update.ini");
             _softwareName = bAppName.TakeWhile(b => b != 0).Aggregate(string.Empty, (current, b) => current + (char)b);
 
             byte[] bTitle = new byte[1000];
-            GetPrivateProfileString("Updater", "title", "", bTitle, 10000, AppDomain.CurrentDomain.BaseDirectory + "update.ini");
+            GetPrivateProfileString("Updater", "title", "", bTitle, bTitle.Length, AppDomain.CurrentDomain.BaseDirectory + "update.ini");
             this.Text = bTitle.TakeWhile(b => b != 0).Aggregate(string.Empty, (current, b) => current + (char)b);
 
 
