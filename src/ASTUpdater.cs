@@ -236,6 +236,8 @@ namespace Update
                 pProcess.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                 pProcess.Start();
                 pProcess.WaitForExit();
+                if (pProcess.ExitCode != 0)
+                    return false;
 
 
                 labelProgress.Invoke(new MethodInvoker(() => labelProgress.Text = "Application installed successfully!"));

@@ -69,6 +69,13 @@ check "after OK the updater exits" exited
 check "after OK the application is started again" running 2
 stop
 
+# Error path: a setup that fails (it cannot write its setup.log) is not reported as an update.
+start
+mkdir -p "$app/setup.log"
+check "after a failed setup the updater exits" exited
+check "a failed setup shows no success message" test -z "$(grep 'MessageBox:Show' "$work/out")"
+stop
+
 # Error path: a DownloadPath that the server does not have.
 start '/^DownloadPath=/s/setup.exe/missing.exe/'
 check "a missing update file shows the download error" window '^OK$'
