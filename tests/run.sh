@@ -50,6 +50,11 @@ sleep 1
 check "Show Download Folder makes the download folder" test -d "$download"
 stop
 
+# A title longer than its buffer (1000 bytes) is cut to 999 characters, as Windows cuts it.
+start "s/^title=.*/title=Long$(printf '%01995d' 0)/; s/^DownloadPath=.*/DownloadPath=/"
+check "a title longer than its buffer is cut to fit it" window "^Long0{995}$"
+stop
+
 start 's/^UpdateNow=.*/UpdateNow=False/'
 check "UpdateNow=False quits" exited
 check "UpdateNow=False opens no window" test -z "$(grep 'ENTER: System.Windows.Forms.Application:Run' "$work/out")"
