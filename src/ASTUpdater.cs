@@ -103,6 +103,7 @@ namespace Update
                     if (httpRes != null)
                     {
                         var httpStatus = httpRes.StatusCode;
+                        httpRes.Close();
                         if (httpStatus == HttpStatusCode.OK)
                         {
                             using (var webClient = new WebClient())
