@@ -202,7 +202,7 @@ namespace Update
                     if (bstatus)
                     {
                         Invoke(new Action(() => MessageBox.Show(this, "Software is updated sucessfully.")));
-                        Process.Start(Application.StartupPath.Replace("Update", "") + _softwareName);
+                        Process.Start(Path.Combine(Path.GetDirectoryName(Application.StartupPath), _softwareName));
                     }
 
 
